@@ -82,3 +82,10 @@ public class GameManager : MonoBehaviour
 
   
 }
+
+public enum GameState
+{
+  WindowReset,
+  WindowInProgress,
+  WindowFinished
+}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Ads;
+using static Ads;
 
 /// <summary>
 /// Turns the rewarded-video event sequence into one success flag handed to

@@ -53,3 +53,26 @@ public class StatTracker : MonoBehaviour
         return (T)defaultVal;
     }
 }
+
+/// <summary>
+/// The saved values; each name is also its PlayerPrefs key.
+/// </summary>
+public enum trackedStat
+{
+    currentLevel,
+    windowsCompletedThisLevel,
+    windowsToNextLevel,
+    currentWindowIncrement,
+    totalWindowsCompleted,
+    money,
+    moneyPerWindow,
+    spongeSizeCost,
+    spongeSizeCostIncrease,
+    squeegeeSizeCost,
+    squeegeeSizeCostIncrease,
+    squeegeeSpeedCost,
+    squeegeeSpeedCostIncrease,
+    spongeSize,
+    squeegeeSize,
+    squeegeeSpeed
+}

@@ -509,6 +509,7 @@ namespace DavinciConnector
                                 }
                                 else
                                 {
+                                    QueueWaitReset();
                                     UnityEngine.Debug.LogWarning(string.Format("server returned an invalid status code ({0})", executeResponse.Response.Status));
                                     if (rawRequest.Persisted) 
                                     {

@@ -28,7 +28,7 @@ namespace SpitfireApi
                 // Only device builds report, so editor exceptions are not logged.
                 if (!Application.isEditor)
                 {
-                    Singleton.Singleton<Spitfire>.Instance.DavinciEvents.LogEvent(DavinciEventType.GuiError, condition + stackTrace, string.Empty, string.Empty);
+                    ZalviZo.Singleton<Spitfire>.Instance.DavinciEvents.LogEvent(DavinciEventType.GuiError, condition + stackTrace, string.Empty, string.Empty);
                 }
             }
         }

@@ -20,14 +20,14 @@ namespace SpitfireApi
         private void OnEnable()
         {
             // Shows the stored value at once, before any fresh response arrives.
-            UpdateLevelText(Singleton.Singleton<Spitfire>.Instance.Get<MyGameMethods>().GameData);
+            UpdateLevelText(ZalviZo.Singleton<Spitfire>.Instance.Get<MyGameMethods>().GameData);
         }
 
         private void Start()
         {
             // Subscribed in Start, later than OnEnable, so the first update comes from stored
             // data.
-            Singleton.Singleton<Spitfire>.Instance.Get<MyGameMethods>().OnMyGameDataReceived += new Action<MyGameDataResponse>(UpdateLevelText);
+            ZalviZo.Singleton<Spitfire>.Instance.Get<MyGameMethods>().OnMyGameDataReceived += new Action<MyGameDataResponse>(UpdateLevelText);
         }
 
         private void UpdateLevelText(MyGameDataResponse myGameData)

@@ -11,7 +11,7 @@ namespace SpitfireApi
     {
         private void Start()
         {
-            Singleton.Singleton<Spitfire>.Instance.User.OnRegistrationRequired += () =>
+            ZalviZo.Singleton<Spitfire>.Instance.User.OnRegistrationRequired += () =>
             {
                 StartCoroutine(SimulateShowingTermsOfService());
             };
@@ -21,7 +21,7 @@ namespace SpitfireApi
         {
             // Three seconds stand for the time a player would spend reading the terms.
             yield return new WaitForSeconds(3f);
-            Singleton.Singleton<Spitfire>.Instance.User.AutoRegister(true);
+            ZalviZo.Singleton<Spitfire>.Instance.User.AutoRegister(true);
         }
     }
 }

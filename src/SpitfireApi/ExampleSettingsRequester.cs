@@ -25,7 +25,7 @@ namespace SpitfireApi
 
         private void OnClick()
         {
-            Singleton.Singleton<Spitfire>.Instance.Common.GetSettings()
+            ZalviZo.Singleton<Spitfire>.Instance.Common.GetSettings()
                 .Then((Settings settings) => DoSomethingWithSettings(settings))
                 .Then<SessionUser>((Settings settings) => TurnSettingsIntoUser(settings))
                 .Catch((Exception error) => HandleError(error))
@@ -38,7 +38,7 @@ namespace SpitfireApi
 
         private SessionUser TurnSettingsIntoUser(Settings setttings)
         {
-            return Singleton.Singleton<Spitfire>.Instance.Player;
+            return ZalviZo.Singleton<Spitfire>.Instance.Player;
         }
 
         private void HandleError(Exception error)

@@ -1,0 +1,9 @@
+namespace DavinciConnector
+{
+    /// <summary>
+    /// Handed to CachedResponse.ExtraCache; it holds nothing yet.
+    /// </summary>
+    public class DavinciCache
+    {
+    }
+}
