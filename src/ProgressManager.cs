@@ -155,9 +155,8 @@ public class ProgressManager : MonoBehaviour
   {
     if(!doubled)
     {
-      // currentLevel already holds the new level, so the reward uses the old one: going to level 3
-      // pays 2000.
-      Singleton<MoneyManager>.Instance.ModifyMoney((currentLevel-1) * 1000);
+      // Pays what the popup shows: going to level 3 pays 3000.
+      Singleton<MoneyManager>.Instance.ModifyMoney(currentLevel * 1000);
       levelUpPopup.SetActive(false);
 
       if(levelUp != null)
@@ -181,8 +180,8 @@ public class ProgressManager : MonoBehaviour
       Ads_Manager.RewardedVideoShown -= Ads_Manager_RewardedVideoShown;
     if(success)
     {
-      // Doubled reward for the old level: going to level 3 pays 4000.
-      Singleton<MoneyManager>.Instance.ModifyMoney((currentLevel - 1) * 2000);
+      // Doubled reward, as the popup shows: going to level 3 pays 6000.
+      Singleton<MoneyManager>.Instance.ModifyMoney(currentLevel * 2000);
       levelUpPopup.SetActive(false);
 
       if(levelUp != null)

@@ -94,9 +94,8 @@ public class TexturePercentageChecker : ZalviZo.Singleton<TexturePercentageCheck
         {
             average += colour.r;
         }
-        // Divides by one less than the pixel count, so a fully white column averages a little over
-        // 1 and still passes the 0.99 test.
-        average /= column.Length - 1;
+        // The average over every pixel of the column.
+        average /= column.Length;
         if (average > 0.99f)
         {
             return true;
