@@ -173,7 +173,6 @@ public class IronSourceBannerSize
 
 public enum IronSourceBannerPosition
 {
-    TOP,
     BOTTOM
 }
 

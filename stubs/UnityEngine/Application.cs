@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -16,7 +15,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -92,9 +90,6 @@ namespace UnityEngine
     {
         // Every frame is 1/60 s of game time.
         public static float deltaTime => (float)Engine.FrameTime;
-
-        // Game time since the scene was loaded.
-        public static float time => (float)Engine.now;
     }
 
     // The host sets the size; the defaults are a 540 x 960 portrait screen.

@@ -8,9 +8,9 @@ namespace UnityEngine
 
         public RenderTexture targetTexture { get; set; }
 
-        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        private int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
 
-        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+        private int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
         // The first camera, in creation order, on an active object tagged "MainCamera".
         public static Camera main

@@ -13,15 +13,10 @@ namespace UnityEngine
         public Transform transform => owner?.transform;
 
         // The GameObject's name (null for a component made with new).
-        public override string name
-        {
-            get => owner?.name;
-            set => owner.name = value;
-        }
+        public override string name => owner?.name;
 
         public string tag
         {
-            get => owner.tag;
             set => owner.tag = value;
         }
 

@@ -20,13 +20,7 @@ namespace UnityEngine
             set => localPosition = parentTransform is null ? value : value - parentTransform.position;
         }
 
-        public Transform parent
-        {
-            get => parentTransform;
-            set => SetParent(value, true);
-        }
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
+        public Transform parent => parentTransform;
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
