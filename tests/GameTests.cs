@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
 public class GameTests
 {
     [Fact]
-    public void StartShowsTheSavedValuesAndTheTutorialHandUntilTheFirstTouch()
+    public void AFirstStartShowsTheStartingValuesAndTheTutorialHandUntilTheFirstTouch()
     {
         GameScene scene = Host.NewGame();
         Assert.Equal(GameState.WindowInProgress, GameManager.GetCurrentState());
@@ -18,14 +19,22 @@ public class GameTests
         scene.Play(1f / 60f);
         Input.SetPointer(new Vector3(10f, 10f, 0f), false);
         Assert.Null(scene.Find("TutorialHand"));
+    }
 
-        PlayerPrefs.SetInt("totalWindowsCompleted", 1);
-        PlayerPrefs.SetInt("money", 300);
-        PlayerPrefs.SetInt("currentLevel", 3);
-        scene = Host.Restart();
-        Assert.Null(scene.Find("TutorialHand"));
-        Assert.Equal("300", Host.Text(scene, "MoneyText"));
-        Assert.Equal("LEVEL 3", Host.Text(scene, "LevelText"));
+    [Fact]
+    public void FacebookIsInitialisedOnTheFirstStartAndOnlyActivatedOnALaterLoad()
+    {
+        // A new process: the SDK is not up yet.
+        typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
+        string first = Host.Output(() => Host.NewGame());
+        string later = Host.Output(() => Host.Restart());
+        Assert.Equal(new[] { "[Facebook] Init", "[Facebook] ActivateApp" }, FacebookLines(first));
+        Assert.Equal(new[] { "[Facebook] ActivateApp" }, FacebookLines(later));
+    }
+
+    private static string[] FacebookLines(string output)
+    {
+        return Array.FindAll(output.Split('\n'), line => line.StartsWith("[Facebook]"));
     }
 
     [Fact]

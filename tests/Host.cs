@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using DavinciConnector;
 using DavinciServer;
 using SpitfireApi;
 using UnityEngine;
@@ -106,6 +110,49 @@ public static class Host
         GameScene scene = NewGame();
         PlayUntil(scene, () => Spitfire.Instance.QueueExecutor.LoggedIn && Spitfire.Instance.QueueExecutor.GetRequestsOut() == 0);
         return scene;
+    }
+
+    public static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    /// <summary>
+    /// The test's own server: every request gets that status and message, encrypted as the
+    /// Davinci server does.
+    /// </summary>
+    public static HttpListener Listen(string url, int status, string message)
+    {
+        HttpListener listener = new HttpListener();
+        listener.Prefixes.Add(url);
+        listener.Start();
+        Task.Run(async () =>
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = await listener.GetContextAsync();
+                    byte[] salt = Encryption.HexStringToByteArray(context.Request.Headers["payload-session"]);
+                    byte[] body = Encoding.UTF8.GetBytes(Encryption.Encrypt(SharedKey, salt, "{\"message\":\"" + message + "\"}"));
+                    context.Response.StatusCode = status;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            }
+            catch (HttpListenerException)
+            {
+                // Closed by the test.
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        });
+        return listener;
     }
 
     /// <summary>

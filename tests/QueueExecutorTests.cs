@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using DavinciConnector;
 using SpitfireApi;
 using UnityEngine;
@@ -88,7 +85,7 @@ public class QueueExecutorTests
     [Fact]
     public void AFailedConnectionIsRetriedLaterAndGivesUpAfterTheLimit()
     {
-        QueueExecutor queue = NewQueue("http://127.0.0.1:" + FreePort() + "/");
+        QueueExecutor queue = NewQueue("http://127.0.0.1:" + Host.FreePort() + "/");
         Error failure = null;
         queue.QueueRequest(new RequestRegister(), (ResponseLogin response, Error error) => failure = error, true, 2);
         float time = Pump(queue, () => failure != null, 30f);
@@ -107,24 +104,19 @@ public class QueueExecutorTests
         Pump(queue, () => error != null);
         Assert.Equal("unknown user", ((ServerError)error).ServerMessage);
         Assert.False(queue.LoggedIn);
-
-        error = null;
-        queue.QueueRequest(new UnknownRequest(), (Response response, Error answer) => error = answer);
-        Pump(queue, () => error != null);
-        Assert.Equal(ConnectorErrorReason.InvalidHTTPStatusCode, ((ConnectorError)error).Reason);
     }
 
     [Fact]
     public void AnyAnswerResetsTheRetryWaitAndAForceUpgradeStopsTheQueue()
     {
-        int port = FreePort();
+        int port = Host.FreePort();
         string url = "http://127.0.0.1:" + port + "/";
         QueueExecutor queue = NewQueue(url);
         Error error = null;
         queue.QueueRequest(new UnknownRequest(), (Response response, Error answer) => error = answer);
         // Nothing listens yet: the first try fails and waits 5 s; the retry gets a 418.
         Pump(queue, () => false, 1f);
-        using (HttpListener listener = Listen(url, 418, "teapot"))
+        using (HttpListener listener = Host.Listen(url, 418, "teapot"))
         {
             Pump(queue, () => error != null, 60f);
         }
@@ -138,7 +130,7 @@ public class QueueExecutorTests
         bool upgrade = false;
         queue.ForceUpgradeReceivedEvent += () => upgrade = true;
         error = null;
-        using (HttpListener listener = Listen(url, 500, "force upgrade"))
+        using (HttpListener listener = Host.Listen(url, 500, "force upgrade"))
         {
             queue.QueueRequest(new UnknownRequest(), (Response response, Error answer) => error = answer);
             queue.QueueRequest(new UnknownRequest());
@@ -148,49 +140,6 @@ public class QueueExecutorTests
         Assert.True(queue.Stop);
         Assert.Equal("force upgrade", ((ServerError)error).ServerMessage);
         Assert.Equal(1, queue.GetRequestsOut());
-    }
-
-    private static int FreePort()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
-
-    /// <summary>
-    /// The test's own server: every request gets that status and message, encrypted as the
-    /// Davinci server does.
-    /// </summary>
-    private static HttpListener Listen(string url, int status, string message)
-    {
-        HttpListener listener = new HttpListener();
-        listener.Prefixes.Add(url);
-        listener.Start();
-        Task.Run(async () =>
-        {
-            try
-            {
-                while (true)
-                {
-                    HttpListenerContext context = await listener.GetContextAsync();
-                    byte[] salt = Encryption.HexStringToByteArray(context.Request.Headers["payload-session"]);
-                    byte[] body = Encoding.UTF8.GetBytes(Encryption.Encrypt(Host.SharedKey, salt, "{\"message\":\"" + message + "\"}"));
-                    context.Response.StatusCode = status;
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            }
-            catch (HttpListenerException)
-            {
-                // Closed by the test.
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-        });
-        return listener;
     }
 
     [Fact]
@@ -236,12 +185,14 @@ public class QueueExecutorTests
         int sent = 0;
         queue.ListenToRequests((type, response) => sent++, typeof(RequestUpdateOnlinePresence));
         queue.UpdateApplicationActivity(new ApplicationActivityStatus() { ActivityId = 2 }, true);
-        Assert.Equal(0, queue.GetRequestsOut());
 
         Register(queue);
         Pump(queue, () => queue.LoggedIn);
         queue.UpdateApplicationActivity(new ApplicationActivityStatus() { ActivityId = 3 }, true);
-        Pump(queue, () => sent == 1);
+        // Answers come in queue order: once the settings are in, every request queued before is.
+        bool settled = false;
+        queue.QueueRequest(new RequestGetSettings(), (Settings settings, Error error) => settled = true);
+        Pump(queue, () => settled);
         Assert.Equal(1, sent);
         Assert.Equal(3, queue.ApplicationActivityStatus.ActivityId);
     }

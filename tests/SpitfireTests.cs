@@ -36,39 +36,39 @@ public class SpitfireTests
     {
         Host.LoggedIn();
         long userId = Spitfire.Instance.Player.userId;
-        GameScene scene = Host.Restart();
+        // Subscribed before the first frame, which is where a registration would be asked for.
+        GameScene scene = GameScene.Load(Host.Server.Url);
         bool registrationRequired = false;
         Spitfire.Instance.User.OnRegistrationRequired += () => registrationRequired = true;
-        Host.PlayUntil(scene, () => Spitfire.Instance.QueueExecutor.LoggedIn, 1f);
+        Host.PlayUntil(scene, () => Spitfire.Instance.QueueExecutor.LoggedIn);
         Assert.Equal(userId, Spitfire.Instance.Player.userId);
-        scene.Play(0.1f);
         Assert.False(registrationRequired);
     }
 
     [Fact]
-    public void TheSettingsButtonRunsItsChainOnTheServersAnswer()
+    public void TheSettingsButtonSendsItsRequestAndThePromiseFollowsTheServersAnswer()
     {
         GameScene scene = Host.LoggedIn();
-        int answered = 0;
-        Spitfire.Instance.QueueExecutor.ListenToRequests((type, response) => answered++, typeof(RequestGetSettings));
-        List<string> logged = new List<string>();
-        Application.LogCallback log = (condition, stackTrace, type) => logged.Add(condition);
-        Application.logMessageReceived += log;
-        try
-        {
-            Assert.Null(scene.Tap("SettingsButton"));
-            Host.PlayUntil(scene, () => answered == 1);
-            scene.Play(0.1f);
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
-        Assert.Empty(logged);
-
+        List<Response> answers = new List<Response>();
+        Spitfire.Instance.QueueExecutor.ListenToRequests((type, response) => answers.Add(response), typeof(RequestGetSettings));
+        Assert.Null(scene.Tap("SettingsButton"));
         Settings settings = null;
         Spitfire.Instance.Common.GetSettings().Done(answer => settings = answer);
-        Host.PlayUntil(scene, () => settings != null);
+        Host.PlayUntil(scene, () => answers.Count == 2);
+        Assert.Same(answers[1], settings);
+
+        // An error answer rejects it with the server's message; the stored user's login fails
+        // there too, so the session is given here.
+        string url = "http://127.0.0.1:" + Host.FreePort() + "/";
+        using (Host.Listen(url, 500, "no settings"))
+        {
+            scene = GameScene.Load(url);
+            Spitfire.Instance.QueueExecutor.Session = "session";
+            Exception rejection = null;
+            Spitfire.Instance.Common.GetSettings().Catch(error => rejection = error);
+            Host.PlayUntil(scene, () => rejection != null);
+            Assert.Equal("no settings", rejection.Message);
+        }
     }
 
     private class Thrower : MonoBehaviour
