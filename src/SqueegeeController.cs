@@ -32,6 +32,13 @@ public class SqueegeeController : MonoBehaviour
         SetSqueegeeSize();
     }
 
+    private void OnDestroy()
+    {
+        // The events are static, so they would otherwise keep calling a destroyed squeegee.
+        GameManager.StateChanged -= new Action<GameState>(GameManager_StateChanged);
+        ProgressManager.levelUp -= new Action<int>(ProgressManager_LevelUp);
+    }
+
     private void ProgressManager_LevelUp(int level)
     {
         // Reads the saved level rather than the level argument, so the stat must already be

@@ -30,6 +30,16 @@ namespace SpitfireApi
             ZalviZo.Singleton<Spitfire>.Instance.Get<MyGameMethods>().OnMyGameDataReceived += new Action<MyGameDataResponse>(UpdateLevelText);
         }
 
+        private void OnDestroy()
+        {
+            // Spitfire may be destroyed first when the scene closes, and then calls no handler again.
+            Spitfire spitfire = ZalviZo.Singleton<Spitfire>.Instance;
+            if (spitfire != null)
+            {
+                spitfire.Get<MyGameMethods>().OnMyGameDataReceived -= new Action<MyGameDataResponse>(UpdateLevelText);
+            }
+        }
+
         private void UpdateLevelText(MyGameDataResponse myGameData)
         {
             _levelText.text = myGameData.LevelId.ToString();

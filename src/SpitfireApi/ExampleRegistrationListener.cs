@@ -11,10 +11,22 @@ namespace SpitfireApi
     {
         private void Start()
         {
-            ZalviZo.Singleton<Spitfire>.Instance.User.OnRegistrationRequired += () =>
+            ZalviZo.Singleton<Spitfire>.Instance.User.OnRegistrationRequired += HandleRegistrationRequired;
+        }
+
+        private void HandleRegistrationRequired()
+        {
+            StartCoroutine(SimulateShowingTermsOfService());
+        }
+
+        private void OnDestroy()
+        {
+            // Spitfire may be destroyed first when the scene closes, and then calls no handler again.
+            Spitfire spitfire = ZalviZo.Singleton<Spitfire>.Instance;
+            if (spitfire != null)
             {
-                StartCoroutine(SimulateShowingTermsOfService());
-            };
+                spitfire.User.OnRegistrationRequired -= HandleRegistrationRequired;
+            }
         }
 
         private IEnumerator SimulateShowingTermsOfService()
