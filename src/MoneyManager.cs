@@ -83,8 +83,8 @@ public class MoneyManager : Singleton<MoneyManager>
   
   private void Update()
   {
-    // Space grants 1000 money in any build with a keyboard.
-    if(Input.GetKeyDown(KeyCode.Space))
+    // Space grants 1000 money in the editor only, for testing.
+    if(Application.isEditor && Input.GetKeyDown(KeyCode.Space))
     {
       ModifyMoney(1000);
     }

@@ -270,12 +270,12 @@ public class GameTests
     }
 
     [Fact]
-    public void TheSpaceKeyAddsAThousand()
+    public void TheSpaceKeyAddsNothingOutsideTheEditor()
     {
         GameScene scene = Host.NewGame();
         Input.PressKey(KeyCode.Space);
         scene.Play(1.1f);
-        Assert.Equal("1000", Host.Text(scene, "MoneyText"));
+        Assert.Equal("0", Host.Text(scene, "MoneyText"));
     }
 
     [Fact]
