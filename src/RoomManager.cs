@@ -21,7 +21,7 @@ public class RoomManager : ZalviZo.Singleton<RoomManager>
 
     private void Start()
     {
-        GameManager.StateChanged += new Action<GameState>(GameManager_StateChanged);
+        GameManager.StateChanged += GameManager_StateChanged;
     }
 
     private void GameManager_StateChanged(GameState state)

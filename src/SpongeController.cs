@@ -13,7 +13,7 @@ public class SpongeController : MonoBehaviour
         // Caps the frame rate for the whole app, not just the sponge.
         Application.targetFrameRate = 60;
         trans = transform;
-        GameManager.StateChanged += new Action<GameState>(GameManager_StateChanged);
+        GameManager.StateChanged += GameManager_StateChanged;
         cam = Camera.main;
         // Restores the saved size so upgrades survive restarts; 0.3 is the first-run value.
         spongeSize = StatTracker.GetStat<float>(trackedStat.spongeSize, 0.3f);

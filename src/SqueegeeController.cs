@@ -25,8 +25,8 @@ public class SqueegeeController : MonoBehaviour
         // The x range of plus or minus 2.19 is reused for every random column pick below.
         startPos = new Vector3(UnityEngine.Random.Range(-2.19f, 2.19f), TexturePercentageChecker.Instance.GetWindowTopPosition(), 0f);
         trans.position = startPos;
-        GameManager.StateChanged += new Action<GameState>(GameManager_StateChanged);
-        ProgressManager.levelUp += new Action<int>(ProgressManager_LevelUp);
+        GameManager.StateChanged += GameManager_StateChanged;
+        ProgressManager.levelUp += ProgressManager_LevelUp;
         bladeSize = StatTracker.GetStat<float>(trackedStat.squeegeeSize, 0.4f);
         speed = StatTracker.GetStat<float>(trackedStat.squeegeeSpeed, 0.3f);
         SetSqueegeeSize();
@@ -35,8 +35,8 @@ public class SqueegeeController : MonoBehaviour
     private void OnDestroy()
     {
         // The events are static, so they would otherwise keep calling a destroyed squeegee.
-        GameManager.StateChanged -= new Action<GameState>(GameManager_StateChanged);
-        ProgressManager.levelUp -= new Action<int>(ProgressManager_LevelUp);
+        GameManager.StateChanged -= GameManager_StateChanged;
+        ProgressManager.levelUp -= ProgressManager_LevelUp;
     }
 
     private void ProgressManager_LevelUp(int level)

@@ -18,7 +18,7 @@ public class TexturePercentageChecker : ZalviZo.Singleton<TexturePercentageCheck
     private void Start()
     {
         colours = new Color32[65536];
-        GameManager.StateChanged += new Action<GameState>(GameManager_StateChanged);
+        GameManager.StateChanged += GameManager_StateChanged;
         tex = new Texture2D(mask.width, mask.height, TextureFormat.ARGB32, false);
     }
 

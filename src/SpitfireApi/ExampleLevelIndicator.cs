@@ -27,7 +27,7 @@ namespace SpitfireApi
         {
             // Subscribed in Start, later than OnEnable, so the first update comes from stored
             // data.
-            ZalviZo.Singleton<Spitfire>.Instance.Get<MyGameMethods>().OnMyGameDataReceived += new Action<MyGameDataResponse>(UpdateLevelText);
+            ZalviZo.Singleton<Spitfire>.Instance.Get<MyGameMethods>().OnMyGameDataReceived += UpdateLevelText;
         }
 
         private void OnDestroy()
@@ -36,7 +36,7 @@ namespace SpitfireApi
             Spitfire spitfire = ZalviZo.Singleton<Spitfire>.Instance;
             if (spitfire != null)
             {
-                spitfire.Get<MyGameMethods>().OnMyGameDataReceived -= new Action<MyGameDataResponse>(UpdateLevelText);
+                spitfire.Get<MyGameMethods>().OnMyGameDataReceived -= UpdateLevelText;
             }
         }
 
