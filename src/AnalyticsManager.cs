@@ -82,7 +82,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
   {
     // Price stays decimal for Unity Analytics and is only narrowed to float for Facebook, which
     // may lose a fraction of a cent.
-    UnityEngine.Analytics.Analytics.Transaction(id, (decimal)price, currencyCode);
+    UnityEngine.Analytics.Analytics.Transaction(id, price, currencyCode);
     var param = new Dictionary<string ,object>();
          param["purchase_id"] = id;
          FB.LogPurchase((float)price, currencyCode, param);
