@@ -32,11 +32,11 @@ namespace SpitfireApi
                 .Done((SessionUser user) => DoneWithSettings());
         }
 
-        private void DoSomethingWithSettings(Settings setttings)
+        private void DoSomethingWithSettings(Settings settings)
         {
         }
 
-        private SessionUser TurnSettingsIntoUser(Settings setttings)
+        private SessionUser TurnSettingsIntoUser(Settings settings)
         {
             return ZalviZo.Singleton<Spitfire>.Instance.Player;
         }
